@@ -149,13 +149,13 @@ namespace KNmMcliqBD
 
         public object AS_DataRequest(string ProviderName, object Data)
         {
-             object[] tmpData;
+             object[] tmpData = null;
              // A DBNull argument becomes a one-element array holding an empty string. Any other
              // value must already be an object[], or the cast throws and the error is reported
              // through the last catch.
-             if (!(Data is DBNull)){tmpData = (object[])Data;}else{tmpData = new object[1]; tmpData[0] = "";}
              try
-             {return com.AS_DataRequest(ProviderName, tmpData);}
+             {if (!(Data is DBNull)){tmpData = (object[])Data;}else{tmpData = new object[1]; tmpData[0] = "";}
+              return com.AS_DataRequest(ProviderName, tmpData);}
             catch (System.ServiceModel.FaultException ex)
              {throw new COMException(ex.Message);}
             catch (System.ServiceModel.CommunicationException)
@@ -316,9 +316,9 @@ namespace KNmMcliqBD
         {
             // DBNull becomes a one-element array holding an empty string. Generic has no retry:
             // every failure is turned into a COMException.
-            object[] tmpData; if (pDataIN is DBNull) { tmpData = new object[1]; tmpData[0] = ""; } else { tmpData = (object[])pDataIN; };
             try
             {
+                object[] tmpData; if (pDataIN is DBNull) { tmpData = new object[1]; tmpData[0] = ""; } else { tmpData = (object[])pDataIN; };
                 object[] tmpData2; int returnValue = com.Generic(tmpData, out tmpData2); pDataOUT = tmpData2;
                 return returnValue;
             }
