@@ -81,22 +81,24 @@ namespace KNmMcliqServer
 
         public int ProgramLogin(object[] pDataIN, out object[] pDataOUT, out string pStError)
         {
+            string name = Value(pDataIN, 0);
             pDataOUT = new object[0];
             pStError = "";
-            if (Value(pDataIN, 0) == "")
+            if (name == "")
             {
                 pStError = "Falta el usuario";
                 return 1;
             }
-            user = Value(pDataIN, 0);
+            user = name;
             pDataOUT = new object[] { user, OperationContext.Current.SessionId };
             return 0;
         }
 
         public void AsignaEmpresa(object[] pDataIN)
         {
-            if (Value(pDataIN, 0) == "") throw new FaultException("Falta la empresa");
-            company = Value(pDataIN, 0);
+            string name = Value(pDataIN, 0);
+            if (name == "") throw new FaultException("Falta la empresa");
+            company = name;
         }
 
         public DateTime BuscarFechaServidor() => DateTime.Now;
