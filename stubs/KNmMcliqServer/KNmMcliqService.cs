@@ -58,7 +58,8 @@ namespace KNmMcliqServer
             }
         }
 
-        static string Packet(DataTable rows)
+        /// <summary>The data packet of rows: their XML with its schema.</summary>
+        public static string Packet(DataTable rows)
         {
             var text = new StringWriter();
             rows.WriteXml(text, XmlWriteMode.WriteSchema);

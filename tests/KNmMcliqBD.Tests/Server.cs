@@ -43,10 +43,5 @@ static class Server
         return rows;
     }
 
-    public static string Packet(DataTable rows)
-    {
-        var text = new StringWriter();
-        rows.WriteXml(text, XmlWriteMode.WriteSchema);
-        return text.ToString();
-    }
+    public static string Packet(DataTable rows) => KNmMcliqServer.KNmMcliqService.Packet(rows);
 }
