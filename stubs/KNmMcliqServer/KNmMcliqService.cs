@@ -53,7 +53,6 @@ namespace KNmMcliqServer
             lock (Db)
             {
                 try { return operation(); }
-                catch (FaultException) { throw; }
                 catch (Exception e) { throw new FaultException(e.Message); }
             }
         }
