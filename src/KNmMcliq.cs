@@ -86,18 +86,19 @@ namespace KNmMcliqBD
             }
             catch (System.ServiceModel.CommunicationException ex)
             {
-                // After a communication failure or timeout, the call is made once more on a fresh,
-                // logged-in channel. If the second call throws, the exception is not caught here
-                // and reaches the COM caller as it is.
+                // After a communication failure, the call is made once more on a fresh, logged-in
+                // channel. If the second call throws, the exception is not caught here and reaches
+                // the COM caller as it is.
                 InicializaServer();
                 returnValue = com.AS_ApplyUpdates(ProviderName, Delta, MaxErrors, out ErrorCount, ref OwnerData);
                 if (returnValue == null) { return DBNull.Value; } else { return returnValue; };
             }
             catch (System.TimeoutException ex)
             {
+                // The server may have applied the delta already, so it is not sent again: the
+                // channel is renewed and the caller gets the timeout.
                 InicializaServer();
-                returnValue = com.AS_ApplyUpdates(ProviderName, Delta, MaxErrors, out ErrorCount, ref OwnerData);
-                if (returnValue == null) { return DBNull.Value; } else { return returnValue; };
+                throw new COMException(ex.GetType().FullName + Message);
             }
             catch (System.Exception ex)
             {
@@ -485,12 +486,9 @@ namespace KNmMcliqBD
             }
             catch (System.TimeoutException ex)
             {
+                // The server may have run the statement already, so it is not sent again.
                 InicializaServer();
-                object[] tmpData = (object[])pDataIN;
-                object[] tmpData2;
-                int returnValue = com.EjecutarSQL(tmpData, out tmpData2, out pStError);
-                pDataOUT = tmpData2;
-                return returnValue;
+                throw new COMException(ex.GetType().FullName + "  " + Message);
             }
             catch (System.Exception ex)
             {

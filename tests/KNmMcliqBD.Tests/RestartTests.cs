@@ -36,18 +36,20 @@ public class RestartTests : IDisposable
     }
 
     [Fact]
-    public void AS_ApplyUpdatesLogsInAgainOnANewChannel()
+    public void AS_ApplyUpdatesRaisesTheTimeoutAndLogsInAgainOnANewChannel()
     {
         var delta = new DataTable("RMT");
         delta.Columns.Add("VALOR");
         delta.Rows.Add("after restart");
         int errors;
+        Assert.Contains("El tiempo de inactividad", Assert.Throws<COMException>(() => caller.AS_ApplyUpdates("RMT", Server.Packet(delta), -1, out errors, ref owner)).Message);
         Assert.Equal(DBNull.Value, caller.AS_ApplyUpdates("RMT", Server.Packet(delta), -1, out errors, ref owner));
     }
 
     [Fact]
-    public void EjecutarSQLLogsInAgainOnANewChannel()
+    public void EjecutarSQLRaisesTheTimeoutAndLogsInAgainOnANewChannel()
     {
+        Assert.Contains("El tiempo de inactividad", Assert.Throws<COMException>(() => caller.EjecutarSQL(new object[] { "SELECT 1" }, out dataOut, out error)).Message);
         Assert.Equal(0, caller.EjecutarSQL(new object[] { "SELECT 1" }, out dataOut, out error));
     }
 
