@@ -54,8 +54,9 @@ namespace KNmMcliqBD
             g_valueB = valueB;
 
 
-            // Replaces the channel without closing the previous one. The saved values let
-            // InicializaServer rebuild the same connection later.
+            // Aborts the previous channel, which may be faulted, and replaces it. The saved values
+            // let InicializaServer rebuild the same connection later.
+            if (com != null) ((IClientChannel)com).Abort();
             com = new ServiceWrapper<IKNmMcliqWCF>(valueA, valueB).Channel;
         }
         /// <summary>
