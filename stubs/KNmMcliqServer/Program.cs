@@ -1,6 +1,7 @@
 // Stand-in for the application server: hosts the IKNmMcliqWCF service over net.tcp.
 using System;
 using System.ServiceModel;
+using System.ServiceModel.Description;
 using System.Threading;
 using KNmMcliqBD.ServiceReference;
 
@@ -12,6 +13,8 @@ namespace KNmMcliqServer
         public static ServiceHost Host(int port)
         {
             var host = new ServiceHost(typeof(KNmMcliqService));
+            // Mono's default limit of ten sessions stops accepting callers that never close their channel.
+            host.Description.Behaviors.Add(new ServiceThrottlingBehavior { MaxConcurrentSessions = 1000, MaxConcurrentCalls = 1000 });
             host.AddServiceEndpoint(typeof(IKNmMcliqWCF), new NetTcpBinding(SecurityMode.None),
                 "net.tcp://localhost:" + port + "/" + nameof(IKNmMcliqWCF));
             host.Open();
