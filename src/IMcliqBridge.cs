@@ -15,7 +15,7 @@ namespace KNmMcliqBD
         /// <summary>
         /// Must be called before any other member so that the channel exists.
         /// </summary>
-        void Set_Appserver(string valueA, string valueB);
+        void Set_Appserver(string host, string port);
         int ProgramLogin(Object p_data_in, out Object p_data_out, out string p_txtError);
         int Generic(object pDataIN, out object pDataOUT);
         DateTime BuscarFechaServidor();

@@ -26,8 +26,8 @@ namespace KNmMcliqBD
         object g_data_in;
         object g_data_out;
         string g_Txterror;
-        string g_valueA;
-        string g_valueB;
+        string g_host;
+        string g_port;
 
         /// <summary>
         /// Rebuilds the channel from the address values saved by Set_Appserver and logs in again
@@ -36,7 +36,7 @@ namespace KNmMcliqBD
         /// </summary>
         void InicializaServer()
         {
-            Set_Appserver(g_valueA, g_valueB);
+            Set_Appserver(g_host, g_port);
             // Retries depend on this re-login: a return value of 1 aborts with the service's error
             // text. A communication or timeout failure inside ProgramLogin returns 0, so that case
             // does not throw here and the retried call goes to the new channel.
@@ -47,17 +47,17 @@ namespace KNmMcliqBD
         }
         #endregion InicializaServidor
         #region Appserver
-        public void Set_Appserver(string valueA, string valueB)
+        public void Set_Appserver(string host, string port)
         {
 
-            g_valueA = valueA;
-            g_valueB = valueB;
+            g_host = host;
+            g_port = port;
 
 
             // Aborts the previous channel, which may be faulted, and replaces it. The saved values
             // let InicializaServer rebuild the same connection later.
             if (com != null) ((IClientChannel)com).Abort();
-            com = new ServiceWrapper<IKNmMcliqWCF>(valueA, valueB).Channel;
+            com = new ServiceWrapper<IKNmMcliqWCF>(host, port).Channel;
         }
         /// <summary>
         /// Text shown to the COM caller in place of the exception message after timeouts, and for
