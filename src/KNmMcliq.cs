@@ -85,7 +85,7 @@ namespace KNmMcliqBD
             {
                 throw new COMException(ex.Message);
             }
-            catch (System.ServiceModel.CommunicationException ex)
+            catch (System.ServiceModel.CommunicationException)
             {
                 // After a communication failure, the call is made once more on a fresh, logged-in
                 // channel. If the second call throws, the exception is not caught here and reaches
@@ -296,13 +296,13 @@ namespace KNmMcliqBD
                 // Connection failures are reported through the return value and p_txtError instead
                 // of an exception. InicializaServer relies on this so that it does not throw while
                 // recovering.
-                p_data_out = (object)0;
+                p_data_out = 0;
                 p_txtError = ex.Message;
                 return 0;
             }
             catch (System.TimeoutException ex)
             {
-                p_data_out = (object)0;
+                p_data_out = 0;
                 p_txtError = ex.Message;
                 return 0;
             }
@@ -413,10 +413,7 @@ namespace KNmMcliqBD
             try
             {
 
-                object[] tmpData = (object[])pDataIN;
-                int returnValue;
-                returnValue = com.GenerarRMT(tmpData);
-                return returnValue;
+                return com.GenerarRMT((object[])pDataIN);
             }
             catch (FaultException ex)
             {
@@ -440,8 +437,7 @@ namespace KNmMcliqBD
         {
             try
             {
-                object[] tmpData = (object[])pDataIN;
-                com.AsignaEmpresa(tmpData);
+                com.AsignaEmpresa((object[])pDataIN);
             }
             catch (FaultException ex)
             {
