@@ -1,5 +1,4 @@
 using System;
-using System.Linq.Expressions;
 using System.Runtime.InteropServices;
 namespace KNmMcliqBD
 {

@@ -1,8 +1,6 @@
 using System;
-using System.Linq.Expressions;
 using System.ServiceModel;
 using System.Runtime.InteropServices;
-using System.ServiceModel.Channels;
 using KactusDiscovery;
 using KNmMcliqBD.ServiceReference;
 
